@@ -82,7 +82,7 @@ namespace Selnotec.Validate
             parms[9].Value = mPosNum;
             parms[10].Value = mDomainAccount;
             SqlHelper.ExecuteNonQuery(DBConn.ConnString, CommandType.StoredProcedure, sql, parms);
-            mEmployeeNo = parms[10].Value.ToString();
+            mEmployeeNo = parms[11].Value.ToString();
             //插入工号默认具备的权限
             Role r = new Role();
             r.AddPrivToStaff(mEmployeeNo, mRoleID);
@@ -760,7 +760,7 @@ and  Locked = 0 and DeptNo=@DeptNo";
         public void Lock(string employeeNo)
         {
             sql = "Update Employee Set Locked=1,ExpireTime=getdate()  Where EmployeeNo=@EmployeeNo";
-            sql = sql + "Update Employee Set HigherNO='' Where HigherNO=@EmployeeNo";
+            sql = sql + " Update Employee Set HigherNO='' Where HigherNO=@EmployeeNo";
             SqlHelper.ExecuteNonQuery(DBConn.ConnString, CommandType.Text, sql, NewParam("@EmployeeNo", employeeNo));
         }
 

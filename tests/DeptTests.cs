@@ -1,26 +1,29 @@
+using System.Collections.Generic;
 using System.Data;
-using System.Data.SqlClient;
 using System.Linq;
 using Selnotec.Validate;
 using Xunit;
+using static Security.Tests.Helpers;
 
 namespace Security.Tests
 {
     public class DeptTests
     {
-        /// <summary>Job 24: add, edit and view a department.</summary>
+        static string[] Numbers(DataTable table)
+        {
+            return table.Rows.Cast<DataRow>().Select(r => r["DeptNo"].ToString()).OrderBy(n => n).ToArray();
+        }
+
+        /// <summary>Job 24: add, edit and view a department; a sub-department takes its parent's number.</summary>
         [Fact]
         public void AddEditAndView()
         {
-            Dept top = new Dept { DeptName = "Top" };
-            top.Add();
+            Dept top = NewDept("Top");
             Assert.Matches("^[0-9]{2}$", top.DeptNo);
-            Dept sub = new Dept { DeptName = "Sub", ParentNo = top.DeptNo };
-            sub.Add();
-            Assert.Equal(top.DeptNo + "01", sub.DeptNo);
-            Dept sub2 = new Dept { DeptName = "Sub2", ParentNo = top.DeptNo };
-            sub2.Add();
-            Assert.Equal(top.DeptNo + "02", sub2.DeptNo);
+            Assert.Equal(top.DeptNo + "01", NewDept("Sub", top.DeptNo).DeptNo);
+            Dept sub = NewDept("Sub2", top.DeptNo);
+            Assert.Equal(top.DeptNo + "02", sub.DeptNo);
+            Assert.Equal(top.DeptNo + "0201", NewDept("SubSub", sub.DeptNo).DeptNo);
 
             sub.DeptName = "Renamed";
             sub.Locked = true;
@@ -29,6 +32,54 @@ namespace Security.Tests
             read.View();
             Assert.Equal("Renamed", read.DeptName);
             Assert.True(read.Locked);
+        }
+
+        /// <summary>Job 25: the department lists, locked ones left out where asked.</summary>
+        [Fact]
+        public void Lists()
+        {
+            Dept top = NewDept("ListTop");
+            Dept open = NewDept("Open", top.DeptNo);
+            Dept locked = NewDept("Locked", top.DeptNo);
+            locked.Locked = true;
+            locked.Edit();
+            Dept other = NewDept("Other");
+            Dept dept = new Dept();
+
+            Assert.Contains(locked.DeptNo, Numbers(dept.ListAll()));
+            Assert.DoesNotContain(locked.DeptNo, Numbers(dept.ListValid()));
+            Assert.Contains(open.DeptNo, Numbers(dept.ListValid()));
+            Assert.Contains(top.DeptNo, Numbers(dept.ListBigDept()));
+            Assert.DoesNotContain(open.DeptNo, Numbers(dept.ListBigDept()));
+            Assert.Equal(new[] { open.DeptNo }, Numbers(dept.ListSubDept(top.DeptNo)));
+            Assert.Equal("Open", dept.SearchDept(open.DeptNo).Rows[0]["DeptName"]);
+
+            Assert.Equal(new[] { top.DeptNo, open.DeptNo, other.DeptNo },
+                Numbers(dept.GetDepartmentList(new List<string> { top.DeptNo, other.DeptNo }, false)));
+            Assert.Equal(new[] { locked.DeptNo }, Numbers(dept.GetDepartmentList(new List<string> { top.DeptNo }, true)));
+            Assert.Equal(Numbers(dept.ListValid()), Numbers(dept.GetDepartmentList(null, false)));
+        }
+
+        /// <summary>Job 26: a department's valid staff, and merging one department into another.</summary>
+        [Fact]
+        public void ValidStaffAndMerge()
+        {
+            Dept source = NewDept("Source");
+            Dept target = NewDept("Target");
+            Staff a = NewStaff("A", source.DeptNo);
+            Staff b = NewStaff("B", NewDept("SourceSub", source.DeptNo).DeptNo);
+            new Staff().Lock(NewStaff("Locked", source.DeptNo).EmployeeNo);
+
+            Assert.Equal(new[] { a.EmployeeNo, b.EmployeeNo },
+                source.GetValidStaff().Select(s => s.EmployeeNo).OrderBy(n => n).ToArray());
+            Assert.Equal("A", source.GetValidStaff().First(s => s.EmployeeNo == a.EmployeeNo).EmployeeName);
+            Assert.Null(new Dept().GetValidStaff());
+
+            source.Merge(source.DeptNo, target.DeptNo);
+            Assert.Equal(new[] { a.EmployeeNo }, target.GetValidStaff().Select(s => s.EmployeeNo).ToArray());
+            Dept merged = new Dept { DeptNo = source.DeptNo };
+            merged.View();
+            Assert.True(merged.Locked);
         }
     }
 }

@@ -1,0 +1,37 @@
+using System.Data;
+using Microsoft.ApplicationBlocks.Data;
+using Selnotec.Validate;
+using Xunit;
+
+// Log-ins share the static ClientInfo, and the tests share one database.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Security.Tests
+{
+    static class Helpers
+    {
+        public static Dept NewDept(string name, string parentNo = "0")
+        {
+            Dept dept = new Dept { DeptName = name, ParentNo = parentNo };
+            dept.Add();
+            return dept;
+        }
+
+        public static Staff NewStaff(string name, string deptNo, string roleId = "", string password = "secret")
+        {
+            Staff staff = new Staff { EmployeeName = name, DeptNo = deptNo, RoleID = roleId, Pwd = password };
+            staff.Add();
+            return staff;
+        }
+
+        public static int Execute(string sql)
+        {
+            return SqlHelper.ExecuteNonQuery(DBConn.ConnString, CommandType.Text, sql);
+        }
+
+        public static object Scalar(string sql)
+        {
+            return SqlHelper.ExecuteScalar(DBConn.ConnString, CommandType.Text, sql);
+        }
+    }
+}
