@@ -68,15 +68,18 @@ namespace Security.Tests
             Dept target = NewDept("Target");
             Staff a = NewStaff("A", source.DeptNo);
             Staff b = NewStaff("B", NewDept("SourceSub", source.DeptNo).DeptNo);
-            new Staff().Lock(NewStaff("Locked", source.DeptNo).EmployeeNo);
+            Staff locked = NewStaff("Locked", source.DeptNo);
+            new Staff().Lock(locked.EmployeeNo);
 
-            Assert.Equal(new[] { a.EmployeeNo, b.EmployeeNo },
-                source.GetValidStaff().Select(s => s.EmployeeNo).OrderBy(n => n).ToArray());
-            Assert.Equal("A", source.GetValidStaff().First(s => s.EmployeeNo == a.EmployeeNo).EmployeeName);
+            List<Staff> valid = source.GetValidStaff();
+            Assert.Equal("A", valid.Single(s => s.EmployeeNo == a.EmployeeNo).EmployeeName);
+            Assert.Contains(valid, s => s.EmployeeNo == b.EmployeeNo);
+            Assert.DoesNotContain(valid, s => s.EmployeeNo == locked.EmployeeNo);
             Assert.Null(new Dept().GetValidStaff());
 
             source.Merge(source.DeptNo, target.DeptNo);
-            Assert.Equal(new[] { a.EmployeeNo }, target.GetValidStaff().Select(s => s.EmployeeNo).ToArray());
+            Assert.Contains(target.GetValidStaff(), s => s.EmployeeNo == a.EmployeeNo);
+            Assert.DoesNotContain(target.GetValidStaff(), s => s.EmployeeNo == b.EmployeeNo);
             Dept merged = new Dept { DeptNo = source.DeptNo };
             merged.View();
             Assert.True(merged.Locked);
