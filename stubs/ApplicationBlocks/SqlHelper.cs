@@ -17,34 +17,38 @@ namespace Microsoft.ApplicationBlocks.Data
             return command;
         }
 
-        public static int ExecuteNonQuery(string connectionString, CommandType commandType, string commandText, params SqlParameter[] commandParameters)
+        /// <summary>
+        /// Runs the command on a connection of its own; the parameters are detached afterwards, so that
+        /// the caller can use them again, their output values read.
+        /// </summary>
+        private static T Execute<T>(string connectionString, CommandType commandType, string commandText, SqlParameter[] commandParameters, Func<SqlCommand, T> run)
         {
             using (SqlConnection connection = new SqlConnection(connectionString))
             {
                 connection.Open();
                 using (SqlCommand command = CreateCommand(connection, commandType, commandText, commandParameters))
                 {
-                    int result = command.ExecuteNonQuery();
+                    T result = run(command);
                     command.Parameters.Clear();
                     return result;
                 }
             }
         }
 
+        public static int ExecuteNonQuery(string connectionString, CommandType commandType, string commandText, params SqlParameter[] commandParameters)
+        {
+            return Execute(connectionString, commandType, commandText, commandParameters, command => command.ExecuteNonQuery());
+        }
+
         public static DataSet ExecuteDataset(string connectionString, CommandType commandType, string commandText, params SqlParameter[] commandParameters)
         {
-            using (SqlConnection connection = new SqlConnection(connectionString))
+            return Execute(connectionString, commandType, commandText, commandParameters, command =>
             {
-                connection.Open();
-                using (SqlCommand command = CreateCommand(connection, commandType, commandText, commandParameters))
+                DataSet ds = new DataSet();
                 using (SqlDataAdapter adapter = new SqlDataAdapter(command))
-                {
-                    DataSet ds = new DataSet();
                     adapter.Fill(ds);
-                    command.Parameters.Clear();
-                    return ds;
-                }
-            }
+                return ds;
+            });
         }
 
         /// <summary>
@@ -70,16 +74,7 @@ namespace Microsoft.ApplicationBlocks.Data
 
         public static object ExecuteScalar(string connectionString, CommandType commandType, string commandText, params SqlParameter[] commandParameters)
         {
-            using (SqlConnection connection = new SqlConnection(connectionString))
-            {
-                connection.Open();
-                using (SqlCommand command = CreateCommand(connection, commandType, commandText, commandParameters))
-                {
-                    object result = command.ExecuteScalar();
-                    command.Parameters.Clear();
-                    return result;
-                }
-            }
+            return Execute(connectionString, commandType, commandText, commandParameters, command => command.ExecuteScalar());
         }
     }
 

@@ -15,7 +15,14 @@ fi
 
 data=$(mktemp -d)
 pids=""
-trap 'kill $pids 2>/dev/null; wait $pids 2>/dev/null; rm -rf "$data"' EXIT
+stop() {
+  rc=$?
+  kill $pids 2>/dev/null || true
+  wait $pids 2>/dev/null || true
+  rm -rf "$data"
+  exit $rc
+}
+trap stop EXIT
 
 mariadb-install-db --no-defaults --user=root --datadir="$data/db" --lower-case-table-names=1 \
   --auth-root-authentication-method=normal --skip-test-db >"$data/install.log" 2>&1
