@@ -11,7 +11,7 @@ namespace Security.Tests
     {
         static string[] Numbers(DataTable table)
         {
-            return table.Rows.Cast<DataRow>().Select(r => r["DeptNo"].ToString()).OrderBy(n => n).ToArray();
+            return Column(table, "DeptNo").OrderBy(n => n).ToArray();
         }
 
         /// <summary>Job 24: add, edit and view a department; a sub-department takes its parent's number.</summary>

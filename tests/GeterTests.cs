@@ -3,6 +3,7 @@ using System.Data;
 using System.Linq;
 using Selnotec.Validate;
 using Xunit;
+using static Security.Tests.Helpers;
 
 namespace Security.Tests
 {
@@ -20,7 +21,7 @@ namespace Security.Tests
             new Geter { GeterID = "G03", GeterName = "Picker3", HouseCode = "H1" }.Add();
 
             DataTable pickers = new Geter { HouseCode = "H1" }.GeterForHouse();
-            Assert.Equal(new[] { "G01", "G03" }, pickers.Rows.Cast<DataRow>().Select(r => r["GeterID"].ToString()).ToArray());
+            Assert.Equal(new[] { "G01", "G03" }, Column(pickers, "GeterID"));
             Assert.Equal("Renamed", pickers.Rows[0]["GeterName"]);
             new Geter { GeterID = "G03" }.Cancel();
             Assert.Equal(1, new Geter { HouseCode = "H1" }.GeterForHouse().Rows.Count);

@@ -1,4 +1,5 @@
 using System.Data;
+using System.Linq;
 using Microsoft.ApplicationBlocks.Data;
 using Selnotec.Validate;
 using Xunit;
@@ -22,6 +23,12 @@ namespace Security.Tests
             Staff staff = new Staff { EmployeeName = name, DeptNo = deptNo, RoleID = roleId, Pwd = password };
             staff.Add();
             return staff;
+        }
+
+        /// <summary>One column of a table, as text, in row order.</summary>
+        public static string[] Column(DataTable table, string name)
+        {
+            return table.Rows.Cast<DataRow>().Select(r => r[name].ToString()).ToArray();
         }
 
         public static int Execute(string sql)

@@ -24,7 +24,7 @@ namespace Security.Tests
 
         static string[] PrivIds(DataTable table)
         {
-            return table.Rows.Cast<DataRow>().Select(r => r["PrivID"].ToString()).Where(id => id.StartsWith("T")).ToArray();
+            return Column(table, "PrivID").Where(id => id.StartsWith("T")).ToArray();
         }
 
         /// <summary>Job 30: add, edit, read, lock and delete a privilege.</summary>
@@ -95,13 +95,13 @@ namespace Security.Tests
                 + "('D001','Programs',1,'select CodeNo as Code, CodeDesc as Name from StatusCodeInfo where CodeType=''App'' order by CodeNo',4,0),"
                 + "('D002','Locked',1,'',4,1),('D003','Function',1,'',1,0)");
             Privilege p = new Privilege();
-            Assert.Equal(new[] { "D001" }, p.GetDataPrivilege().Rows.Cast<DataRow>().Select(r => r["Code"].ToString()).ToArray());
-            Assert.Equal(new[] { "Orders", "Stock" }, p.GetDataPrivilegeData("D001").Rows.Cast<DataRow>().Select(r => r["Name"].ToString()).ToArray());
+            Assert.Equal(new[] { "D001" }, Column(p.GetDataPrivilege(), "Code"));
+            Assert.Equal(new[] { "Orders", "Stock" }, Column(p.GetDataPrivilegeData("D001"), "Name"));
             Assert.Null(p.GetDataPrivilegeData("D003"));
 
             p.SaveEmployeeDataPrivilege("0001", "D001", new List<string> { "1", "2" });
             p.SaveEmployeeDataPrivilege("0001", "D001", new List<string> { "2" });
-            Assert.Equal(new[] { "2" }, p.GetEmployeeDataPrivilege("0001", "D001").Rows.Cast<DataRow>().Select(r => r["Data"].ToString()).ToArray());
+            Assert.Equal(new[] { "2" }, Column(p.GetEmployeeDataPrivilege("0001", "D001"), "Data"));
             Assert.Empty(p.GetEmployeeDataPrivilege("0001", "D003").Rows);
         }
     }

@@ -12,7 +12,7 @@ namespace Security.Tests
     {
         static string[] RoleIds()
         {
-            return new Role().ListAll().Rows.Cast<DataRow>().Select(r => r["RoleID"].ToString()).ToArray();
+            return Column(new Role().ListAll(), "RoleID");
         }
 
         /// <summary>Job 27: add, rename, list and delete a role; deleting detaches its staff and privileges.</summary>

@@ -13,7 +13,7 @@ namespace Security.Tests
     {
         static string[] Ids(DataTable table)
         {
-            return table.Rows.Cast<DataRow>().Select(r => r["EmployeeNo"].ToString()).ToArray();
+            return Column(table, "EmployeeNo");
         }
 
         static Role NewRole(string id, params string[] privileges)
@@ -317,8 +317,8 @@ namespace Security.Tests
             staff.AddHouseRel("0901");
 
             Assert.Equal(new[] { "0901", "0902", "0903" }, staff.GetHouseRel().Cast<string>().OrderBy(h => h).ToArray());
-            Assert.Equal(new[] { "0901", "0902" }, staff.GetOwnHouses().Rows.Cast<DataRow>().Select(r => r["HouseCode"].ToString()).ToArray());
-            Assert.Equal(new[] { "0901" }, staff.GetOwnHousesSample().Rows.Cast<DataRow>().Select(r => r["HouseCode"].ToString()).ToArray());
+            Assert.Equal(new[] { "0901", "0902" }, Column(staff.GetOwnHouses(), "HouseCode"));
+            Assert.Equal(new[] { "0901" }, Column(staff.GetOwnHousesSample(), "HouseCode"));
             Assert.Equal("0902", staff.GetOwnTypedHouse(2));
             Assert.Equal(string.Empty, staff.GetOwnTypedHouse(3));
             staff.ClearHouseRel();
