@@ -315,7 +315,7 @@ class Session
         int length = ReadLength(m, pos, lengthSize);
         pos += lengthSize + (lengthSize == 1 ? 0 : 5); // collation after a string's length
         p.Type = new TdsType(type, length);
-        Encoding text = type == 0xA7 || type == 0xAF || type == 0x23 ? Encoding.Latin1 : Encoding.Unicode;
+        Encoding text = TextEncoding(type);
         if (lengthSize == 2 && length == 0xFFFF)
         {
             // PLP: total length, then chunks until a zero-length one
@@ -359,6 +359,12 @@ class Session
             case 0xE7: case 0xEF: case 0xA7: case 0xAF: return 2;
             default: throw new NotSupportedException("TDS type " + type);
         }
+    }
+
+    /// <summary>VARCHAR, CHAR and TEXT are single bytes; the N types UCS-2.</summary>
+    static Encoding TextEncoding(byte type)
+    {
+        return type == 0xA7 || type == 0xAF || type == 0x23 ? Encoding.Latin1 : Encoding.Unicode;
     }
 
     static TdsType ColumnType(Type type)
@@ -421,7 +427,7 @@ class Session
                 w.Write((uint)Math.Round(d.TimeOfDay.TotalMilliseconds * 0.3));
                 break;
             default:
-                Encoding text = t.Type == 0xA7 || t.Type == 0xAF || t.Type == 0x23 ? Encoding.Latin1 : Encoding.Unicode;
+                Encoding text = TextEncoding(t.Type);
                 byte[] bytes = isNull ? null : text.GetBytes(Convert.ToString(value));
                 if (t.Type == 0x63 || t.Type == 0x23)
                 {
