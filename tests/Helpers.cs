@@ -25,6 +25,14 @@ namespace Security.Tests
             return staff;
         }
 
+        /// <summary>A staff member as View reads it.</summary>
+        public static Staff Read(string employeeNo)
+        {
+            Staff staff = new Staff { EmployeeNo = employeeNo };
+            staff.View();
+            return staff;
+        }
+
         /// <summary>One column of a table, as text, in row order.</summary>
         public static string[] Column(DataTable table, string name)
         {

@@ -30,9 +30,7 @@ namespace Security.Tests
             role.Delete();
             Assert.DoesNotContain("one", RoleIds());
             Assert.Empty(role.GetPrivIDList());
-            Staff read = new Staff { EmployeeNo = holder.EmployeeNo };
-            read.View();
-            Assert.Equal("", read.RoleID);
+            Assert.Equal("", Read(holder.EmployeeNo).RoleID);
         }
 
         /// <summary>Job 28: a role's privileges reach every holder once, even when added twice; clear and copy.</summary>

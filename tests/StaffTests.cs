@@ -24,13 +24,6 @@ namespace Security.Tests
             return role;
         }
 
-        static Staff Read(string employeeNo)
-        {
-            Staff staff = new Staff { EmployeeNo = employeeNo };
-            staff.View();
-            return staff;
-        }
-
         /// <summary>Job 1: a new staff member gets a new number and the privileges of the role.</summary>
         [Fact]
         public void Add()
