@@ -186,6 +186,7 @@ namespace Selnotec.Validate
                     Priv = new Privilege();
                     Priv.PrivID = id;
                     Priv.PrivIntro = reader[1].ToString();
+                    Priv.IsLock = Convert.ToBoolean(reader[2]);
                     Priv.AppId = Convert.ToInt16(reader[3]);
                     Priv.remark = reader[4].ToString();
                 }
@@ -197,7 +198,7 @@ namespace Selnotec.Validate
         {
             sql = "update Privilege set IsLock={0} where PrivID=@PrivID";
             sql = string.Format(sql, Convert.ToString(Convert.ToInt32(locked)));
-            if (!locked && unbindingEmployee)
+            if (locked && unbindingEmployee)
             {
                 sql += " delete from RolePriv where PrivID=@PrivID";
                 sql += " delete from EmployeePrivilege where PrivID=@PrivID";

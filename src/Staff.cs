@@ -185,7 +185,7 @@ namespace Selnotec.Validate
         public void View()
         {
             sql = "select * from Employee(nolock) where EmployeeNo=@EmployeeNo";
-            SqlDataReader dr = SqlHelper.ExecuteReader(DBConn.ConnString, CommandType.Text, sql, NewParam("@EmployeeNo", mEmployeeNo));
+            using SqlDataReader dr = SqlHelper.ExecuteReader(DBConn.ConnString, CommandType.Text, sql, NewParam("@EmployeeNo", mEmployeeNo));
             if (dr.Read())
             {
                 EmployeeNo = dr["EmployeeNo"].ToString();
@@ -412,7 +412,7 @@ namespace Selnotec.Validate
         /// </summary>
         public DataTable ListCSAndSalesOut()
         {
-            sql = "select EmployeeNo,EmployeeName  from Employee where Locked=0 and DeptNo like '05%' or DeptNo Like '1401%'";
+            sql = "select EmployeeNo,EmployeeName  from Employee where Locked=0 and (DeptNo like '05%' or DeptNo Like '1401%')";
             DataSet ds = SqlHelper.ExecuteDataset(DBConn.ConnString, CommandType.Text, sql);
             return ds.Tables[0];
         }
@@ -867,12 +867,13 @@ and  Locked = 0 and DeptNo=@DeptNo";
         public void MultiAddPrivilegeWithPerson(string personId, IList<string> staffIds)
         {
             SqlTransaction trans = null;
+            SqlConnection conn = null;
             try
             {
                 string cmdText = "select * from EmployeePrivilege where EmployeeNO = @PersonId";
                 DataTable table = SqlHelper.ExecuteDataset(DBConn.ConnString, CommandType.Text, cmdText, NewParam("@PersonId", personId)).Tables[0];
 
-                SqlConnection conn = new SqlConnection(DBConn.ConnString);
+                conn = new SqlConnection(DBConn.ConnString);
                 conn.Open();
                 trans = conn.BeginTransaction();
                 SqlCommand cmd = new SqlCommand();
@@ -902,8 +903,14 @@ and  Locked = 0 and DeptNo=@DeptNo";
             }
             catch (Exception)
             {
-                trans.Rollback();
+                if (trans != null)
+                    trans.Rollback();
                 throw;
+            }
+            finally
+            {
+                if (conn != null)
+                    conn.Dispose();
             }
         }
 

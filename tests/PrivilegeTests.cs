@@ -44,13 +44,13 @@ namespace Security.Tests
             Staff holder = NewStaff("KHolder", "01");
             holder.AddPrivilege(new List<string> { "K001" });
             privilege.SetLock(true, true);
-            Assert.Equal(1, Convert.ToInt32(Scalar("select IsLock from Privilege where PrivID='K001'")));
-            Assert.Equal(new[] { "K001" }, holder.GetOwnPriv());
-            privilege.SetLock(false, true);
-            Assert.Equal(0, Convert.ToInt32(Scalar("select IsLock from Privilege where PrivID='K001'")));
+            Assert.True(privilege.GetModel("K001").IsLock);
             Assert.Empty(holder.GetOwnPriv());
-
             holder.AddPrivilege(new List<string> { "K001" });
+            privilege.SetLock(false, true);
+            Assert.False(privilege.GetModel("K001").IsLock);
+            Assert.Equal(new[] { "K001" }, holder.GetOwnPriv());
+
             privilege.Delete();
             Assert.False(privilege.Exists("K001"));
             Assert.Empty(holder.GetOwnPriv());

@@ -16,6 +16,8 @@ namespace Security.Tests
             return Column(table, "EmployeeNo");
         }
 
+        const string Connections = "select count(*) from information_schema.processlist";
+
         static Role NewRole(string id, params string[] privileges)
         {
             Role role = new Role { RoleID = id, RoleName = id };
@@ -262,6 +264,8 @@ namespace Security.Tests
             DataTable withName = new Staff { DeptNo = dept.DeptNo }.GetByDeptNoWithDeptName();
             Assert.Equal(new[] { named.EmployeeNo }, Ids(withName));
             Assert.Equal("Named", withName.Rows[0]["DeptName"]);
+            s.Lock(out1.EmployeeNo);
+            Assert.DoesNotContain(out1.EmployeeNo, Ids(s.ListCSAndSalesOut()));
         }
 
         /// <summary>Job 16: the delivery men.</summary>
@@ -348,7 +352,10 @@ namespace Security.Tests
             Assert.Throws<ArgumentNullException>(() => new Staff().MultiDelPrivilege("M1", new string[0]));
             Assert.Throws<ArgumentNullException>(() => new Staff().MultiAddPrivilege("M1", new string[0]));
 
+            object open = Scalar(Connections);
             new Staff().MultiAddPrivilegeWithPerson(person.EmployeeNo, both);
+            new Staff().MultiAddPrivilegeWithPerson(person.EmployeeNo, both);
+            Assert.Equal(open, Scalar(Connections));
             Assert.Equal(new[] { "Q1", "Q2" }, a.GetOwnPriv().OrderBy(p => p).ToArray());
             Assert.Equal(new[] { "Q1", "Q2" }, b.GetOwnPriv().OrderBy(p => p).ToArray());
         }
