@@ -54,7 +54,8 @@ namespace Selnotec.Validate
             {
                 // Returns the MAC address of the first adapter that has IP enabled. The order
                 // follows WMI enumeration.
-                using (ManagementObjectCollection.ManagementObjectEnumerator ee = mc.GetInstances().GetEnumerator())
+                using (ManagementObjectCollection moc = mc.GetInstances())
+                using (ManagementObjectCollection.ManagementObjectEnumerator ee = moc.GetEnumerator())
                 {
                     while (ee.MoveNext())
                     {
@@ -69,6 +70,10 @@ namespace Selnotec.Validate
             }
             catch
             {
+            }
+            finally
+            {
+                mc.Dispose();
             }
 
             return macAddress;

@@ -8,7 +8,7 @@ using System.Net.Sockets;
 
 namespace System.Management
 {
-    public class ManagementClass
+    public class ManagementClass : IDisposable
     {
         public ManagementClass(string path)
         {
@@ -33,9 +33,13 @@ namespace System.Management
             }
             return new ManagementObjectCollection(list);
         }
+
+        public void Dispose()
+        {
+        }
     }
 
-    public class ManagementObjectCollection
+    public class ManagementObjectCollection : IDisposable
     {
         private readonly List<ManagementObject> items;
 
@@ -47,6 +51,10 @@ namespace System.Management
         public ManagementObjectEnumerator GetEnumerator()
         {
             return new ManagementObjectEnumerator(items);
+        }
+
+        public void Dispose()
+        {
         }
 
         public class ManagementObjectEnumerator : IDisposable
