@@ -75,13 +75,13 @@ namespace Selnotec.Validate
         }
         public static bool IsSystemAdmin
         {
-            get { return roleID == "sysAdmin"; }
+            get { return roleID == Role.SYSTEM_ADMIN; }
         }
 
 
         public static bool IsWarehouseStaff
         {
-            get { return deptNo.StartsWith("04"); }
+            get { return deptNo.StartsWith(Dept.StoreHouse_DeptNo); }
         }
 
         public static bool IsMaster

@@ -405,7 +405,7 @@ namespace Selnotec.Validate
         /// </summary>
         public DataTable ListCSSales()
         {
-            return ListCSSales("0501");
+            return ListCSSales(Dept.CS_Sales);
         }
         /// <summary>
         /// 客服外部(取出公司类型为垫图，语言录入的客服和外部销售)
@@ -440,7 +440,7 @@ namespace Selnotec.Validate
         /// </summary>
         public DataTable ListCS()
         {
-            return ListCS("05");
+            return ListCS(Dept.CS_DeptNo);
         }
 
         /// <summary>
@@ -517,7 +517,7 @@ namespace Selnotec.Validate
         /// </summary>
         public DataTable ListByCS(string companyType)
         {
-            if (companyType.Equals("05"))
+            if (companyType.Equals(Dept.CS_DeptNo))
             {
                 return ListByCS();
             }
@@ -535,7 +535,7 @@ namespace Selnotec.Validate
         /// <returns>EmployeeNo,EmployeeName</returns>
         public DataTable ListByCS()
         {
-            sql = string.Format("select EmployeeNo,EmployeeName from Employee(nolock) where DeptNo='{0}' or DeptNo='{1}'", "0501", "0502");
+            sql = string.Format("select EmployeeNo,EmployeeName from Employee(nolock) where DeptNo='{0}' or DeptNo='{1}'", Dept.CS_Sales, Dept.CS_AfterSales);
             DataSet ds = SqlHelper.ExecuteDataset(DBConn.ConnString, CommandType.Text, sql);
             return ds.Tables[0];
         }
@@ -973,7 +973,7 @@ and  Locked = 0 and DeptNo=@DeptNo";
             get { return mDeptNo; }
             set { mDeptNo = value; }
         }
-        private string mPwd = "hello";
+        private string mPwd = DEFAULT_PASSWORD;
 
         /// <summary>
         /// 密码
