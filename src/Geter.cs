@@ -71,7 +71,7 @@ namespace Selnotec.Validate
             para[0].Value = mGeterID;
             para[1].Value = mGeterName;
             para[2].Value = mHouseCode;
-            para[3].Value = ((int)mGeterType);
+            para[3].Value = (int)mGeterType;
             SqlHelper.ExecuteNonQuery(connString, CommandType.StoredProcedure, sp, para);
             return Convert.ToBoolean(para[4].Value);
         }
@@ -89,7 +89,7 @@ namespace Selnotec.Validate
             sp = "ProcGeterSelectByHouseCodeEx";
             SqlParameter[] para = SqlHelperParameterCache.GetSpParameterSet(connString, sp);
             para[0].Value = mHouseCode;
-            para[1].Value = ((int)mGeterType);
+            para[1].Value = (int)mGeterType;
             return SqlHelper.ExecuteDataset(connString, CommandType.StoredProcedure, sp, para).Tables[0];
         }
 

@@ -47,8 +47,7 @@ namespace Selnotec.Validate
         /// <returns></returns>
         public static string GetMacAddress()
         {
-            ManagementClass mc;
-            mc = new ManagementClass("Win32_NetworkAdapterConfiguration");
+            ManagementClass mc = new ManagementClass("Win32_NetworkAdapterConfiguration");
             string macAddress = "unknown";
             try
             {
@@ -60,7 +59,7 @@ namespace Selnotec.Validate
                     while (ee.MoveNext())
                     {
                         ManagementObject mo = (ManagementObject)ee.Current;
-                        if ((bool)mo["IPEnabled"] == true)
+                        if ((bool)mo["IPEnabled"])
                         {
                             macAddress = mo.Properties["MACAddress"].Value.ToString();
                             break;

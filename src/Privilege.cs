@@ -197,7 +197,7 @@ namespace Selnotec.Validate
         public void SetLock(bool locked, bool unbindingEmployee)
         {
             sql = "update Privilege set IsLock={0} where PrivID=@PrivID";
-            sql = string.Format(sql, Convert.ToString(Convert.ToInt32(locked)));
+            sql = string.Format(sql, Convert.ToInt32(locked));
             if (locked && unbindingEmployee)
             {
                 sql += " delete from RolePriv where PrivID=@PrivID";

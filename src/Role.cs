@@ -101,7 +101,7 @@ namespace Selnotec.Validate
         /// </summary>
         private static SqlParameter CreateParameter(string name, string value)
         {
-            return new SqlParameter(name, (object)(value ?? string.Empty));
+            return new SqlParameter(name, value ?? string.Empty);
         }
 
         /// <summary>

@@ -129,7 +129,7 @@ namespace Selnotec.Validate
             //增加了部门的条件
             sql = "select count(*) from Employee where EmployeeName=@EmployeeName and DeptNO=@DeptNO";
             return Convert.ToInt32(SqlHelper.ExecuteScalar(DBConn.ConnString, CommandType.Text, sql,
-                NewParam("@EmployeeName", staffName), NewParam("@DeptNO", deptNO))) > 0 ? true : false;
+                NewParam("@EmployeeName", staffName), NewParam("@DeptNO", deptNO))) > 0;
         }
 
         /// <summary>
@@ -259,7 +259,6 @@ namespace Selnotec.Validate
                 ClientInfo.DeptNO = deptNo;
                 ClientInfo.RoleID = roleID;
                 ClientInfo.IsMaster = isMaster;
-                ClientInfo.RoleID = roleID;
 
                 mEmployeeNo = employeeNO;
                 ClientInfo.PrivList = GetOwnPriv();
@@ -277,7 +276,7 @@ namespace Selnotec.Validate
             string strSql = "SELECT COUNT(1) FROM Employee WHERE EmployeeNo = @EmployeeNo AND Pwd = @Pwd AND Locked = 0";
             object rs = SqlHelper.ExecuteScalar(DBConn.ConnString, CommandType.Text, strSql,
                 NewParam("@EmployeeNo", employeeNo), NewParam("@Pwd", pwd));
-            return Convert.ToInt32(rs) == 1 ? true : false;
+            return Convert.ToInt32(rs) == 1;
         }
 
         /// <summary>
@@ -290,7 +289,7 @@ namespace Selnotec.Validate
             string strSql = "SELECT COUNT(PrivID) FROM EmployeePrivilege WHERE EmployeeNo = @EmployeeNo AND PrivId = @PrivId";
             object rs = SqlHelper.ExecuteScalar(DBConn.ConnString, CommandType.Text, strSql,
                 NewParam("@EmployeeNo", employeeNo), NewParam("@PrivId", privId));
-            return Convert.ToInt32(rs) == 1 ? true : false;
+            return Convert.ToInt32(rs) == 1;
         }
 
         /// <summary>
@@ -695,7 +694,6 @@ and HouseType=" + type;
                 ClientInfo.DeptNO = deptNo;
                 ClientInfo.RoleID = roleID;
                 ClientInfo.IsMaster = isMaster;
-                ClientInfo.RoleID = roleID;
 
                 mEmployeeNo = employeeNO;
                 ClientInfo.PrivList = GetOwnPriv();
