@@ -7,7 +7,7 @@ namespace Security.Tests
 {
     public class ClientInfoTests
     {
-        /// <summary>Job 35: the session after a real log-in.</summary>
+        /// <summary>The session after a real log-in.</summary>
         [Fact]
         public void SessionAfterLogin()
         {

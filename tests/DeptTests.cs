@@ -14,7 +14,7 @@ namespace Security.Tests
             return Column(table, "DeptNo").OrderBy(n => n).ToArray();
         }
 
-        /// <summary>Job 24: add, edit and view a department; a sub-department takes its parent's number.</summary>
+        /// <summary>Add, edit and view a department; a sub-department takes its parent's number.</summary>
         [Fact]
         public void AddEditAndView()
         {
@@ -34,7 +34,7 @@ namespace Security.Tests
             Assert.True(read.Locked);
         }
 
-        /// <summary>Job 25: the department lists, locked ones left out where asked.</summary>
+        /// <summary>The department lists, locked ones left out where asked.</summary>
         [Fact]
         public void Lists()
         {
@@ -60,7 +60,7 @@ namespace Security.Tests
             Assert.Equal(Numbers(dept.ListValid()), Numbers(dept.GetDepartmentList(null, false)));
         }
 
-        /// <summary>Job 26: a department's valid staff, and merging one department into another.</summary>
+        /// <summary>A department's valid staff, and merging one department into another.</summary>
         [Fact]
         public void ValidStaffAndMerge()
         {

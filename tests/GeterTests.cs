@@ -9,7 +9,7 @@ namespace Security.Tests
 {
     public class GeterTests
     {
-        /// <summary>Job 34: add or update, cancel, list a house's geters and its latest id.</summary>
+        /// <summary>Add or update, cancel, list a house's geters and its latest id.</summary>
         [Fact]
         public void AddCancelListAndLatest()
         {

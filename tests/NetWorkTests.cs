@@ -8,7 +8,7 @@ namespace Security.Tests
 {
     public class NetWorkTests
     {
-        /// <summary>Job 36: this machine's name, IPv4 address and MAC address.</summary>
+        /// <summary>This machine's name, IPv4 address and MAC address.</summary>
         [Fact]
         public void HostNameIPv4AndMacOfThisMachine()
         {

@@ -27,7 +27,7 @@ namespace Security.Tests
             return Column(table, "PrivID").Where(id => id.StartsWith("T")).ToArray();
         }
 
-        /// <summary>Job 30: add, edit, read, lock and delete a privilege.</summary>
+        /// <summary>Add, edit, read, lock and delete a privilege.</summary>
         [Fact]
         public void AddEditReadLockAndDelete()
         {
@@ -56,7 +56,7 @@ namespace Security.Tests
             Assert.Empty(holder.GetOwnPriv());
         }
 
-        /// <summary>Job 31: privileges listed with their program's name.</summary>
+        /// <summary>Privileges listed with their program's name.</summary>
         [Fact]
         public void Lists()
         {
@@ -74,7 +74,7 @@ namespace Security.Tests
             Assert.Equal(new[] { "T003", "T002" }, PrivIds(p.ListPub()));
         }
 
-        /// <summary>Job 32: the next privilege number for a one-letter prefix.</summary>
+        /// <summary>The next privilege number for a one-letter prefix.</summary>
         [Fact]
         public void GetCurrentSerialNo()
         {
@@ -87,7 +87,7 @@ namespace Security.Tests
             Assert.Throws<ArgumentException>(() => p.GetCurrentSerialNo("SS"));
         }
 
-        /// <summary>Job 33: data privileges, their choices from the query in Remark, and what a staff member holds.</summary>
+        /// <summary>Data privileges, their choices from the query in Remark, and what a staff member holds.</summary>
         [Fact]
         public void DataPrivileges()
         {

@@ -15,7 +15,7 @@ namespace Security.Tests
             return Column(new Role().ListAll(), "RoleID");
         }
 
-        /// <summary>Job 27: add, rename, list and delete a role; deleting detaches its staff and privileges.</summary>
+        /// <summary>Add, rename, list and delete a role; deleting detaches its staff and privileges.</summary>
         [Fact]
         public void AddRenameDeleteAndList()
         {
@@ -33,7 +33,7 @@ namespace Security.Tests
             Assert.Equal("", Read(holder.EmployeeNo).RoleID);
         }
 
-        /// <summary>Job 28: a role's privileges reach every holder once, even when added twice; clear and copy.</summary>
+        /// <summary>A role's privileges reach every holder once, even when added twice; clear and copy.</summary>
         [Fact]
         public void Privileges()
         {
@@ -55,7 +55,7 @@ namespace Security.Tests
             Assert.Equal(4, copy.GetPrivIDList().Count);
         }
 
-        /// <summary>Job 29: call-centre roles, and the team-leader roles from the database function.</summary>
+        /// <summary>Call-centre roles, and the team-leader roles from the database function.</summary>
         [Fact]
         public void Checks()
         {

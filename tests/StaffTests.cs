@@ -26,7 +26,7 @@ namespace Security.Tests
             return role;
         }
 
-        /// <summary>Job 1: a new staff member gets a new number and the privileges of the role.</summary>
+        /// <summary>A new staff member gets a new number and the privileges of the role.</summary>
         [Fact]
         public void Add()
         {
@@ -38,7 +38,7 @@ namespace Security.Tests
             Assert.Empty(second.GetOwnPriv());
         }
 
-        /// <summary>Job 2: a domain account already used is not free.</summary>
+        /// <summary>A domain account already used is not free.</summary>
         [Fact]
         public void CheckDomainAccount()
         {
@@ -49,7 +49,7 @@ namespace Security.Tests
             Assert.True(new Staff { DomainAccount = @"corp\free" }.CheckDomainAccount());
         }
 
-        /// <summary>Job 3: a password changes with the right old one only.</summary>
+        /// <summary>A password changes with the right old one only.</summary>
         [Fact]
         public void EditPwd()
         {
@@ -60,7 +60,7 @@ namespace Security.Tests
             Assert.True(Staff.IsExist(staff.EmployeeNo, MD5.Encrypt("new")));
         }
 
-        /// <summary>Job 4: a staff member of that name in that department.</summary>
+        /// <summary>A staff member of that name in that department.</summary>
         [Fact]
         public void Exists()
         {
@@ -70,7 +70,7 @@ namespace Security.Tests
             Assert.False(new Staff().Exists("Nobody", "0301"));
         }
 
-        /// <summary>Job 5: editing writes every field; a new role swaps the old role's privileges for the new one's.</summary>
+        /// <summary>Editing writes every field; a new role swaps the old role's privileges for the new one's.</summary>
         [Fact]
         public void Edit()
         {
@@ -90,7 +90,7 @@ namespace Security.Tests
             Assert.Equal(new[] { "E3", "E9" }, staff.GetOwnPriv().OrderBy(p => p).ToArray());
         }
 
-        /// <summary>Job 6: editing a delivery man.</summary>
+        /// <summary>Editing a delivery man.</summary>
         [Fact]
         public void EditDeliverMan()
         {
@@ -104,7 +104,7 @@ namespace Security.Tests
             Assert.Equal(("Deliverer", "13800000000", "P7", true), (read.EmployeeName, read.Mobile, read.PosNum, read.Locked));
         }
 
-        /// <summary>Job 7: View fills the properties from the row.</summary>
+        /// <summary>View fills the properties from the row.</summary>
         [Fact]
         public void View()
         {
@@ -117,7 +117,7 @@ namespace Security.Tests
             Assert.Equal(new DateTime(2099, 1, 1), read.ExpireTime);
         }
 
-        /// <summary>Job 8: log-in fills ClientInfo; unknown or locked is invalidID, a wrong password invalidPassword.</summary>
+        /// <summary>Log-in fills ClientInfo; unknown or locked is invalidID, a wrong password invalidPassword.</summary>
         [Fact]
         public void Validate()
         {
@@ -137,7 +137,7 @@ namespace Security.Tests
             Assert.Equal(LoginResult.invalidID, new Staff().Validate(staff.EmployeeNo, "pw", "test"));
         }
 
-        /// <summary>Job 9: the older log-in with EmployeeNo and Pwd set, answering through out parameters.</summary>
+        /// <summary>The older log-in with EmployeeNo and Pwd set, answering through out parameters.</summary>
         [Fact]
         public void ValidateOlderForm()
         {
@@ -155,7 +155,7 @@ namespace Security.Tests
             Assert.Null(privileges);
         }
 
-        /// <summary>Job 10: log-in by domain account; none found is exception, two found throws.</summary>
+        /// <summary>Log-in by domain account; none found is exception, two found throws.</summary>
         [Fact]
         public void ValidateWithDomainAccount()
         {
@@ -169,7 +169,7 @@ namespace Security.Tests
             Assert.Throws<Exception>(() => new Staff { DomainAccount = @"corp\dom" }.ViewWithDomainId());
         }
 
-        /// <summary>Job 11: the log-in checks of account, password and a privilege.</summary>
+        /// <summary>The log-in checks of account, password and a privilege.</summary>
         [Fact]
         public void LoginChecks()
         {
@@ -183,7 +183,7 @@ namespace Security.Tests
             Assert.False(Staff.IsExist(staff.EmployeeNo, MD5.Encrypt("pw")));
         }
 
-        /// <summary>Job 12: log-out closes the log-in that Validate recorded.</summary>
+        /// <summary>Log-out closes the log-in that Validate recorded.</summary>
         [Fact]
         public void Logout()
         {
@@ -196,7 +196,7 @@ namespace Security.Tests
             Assert.Equal(0L, Scalar(open));
         }
 
-        /// <summary>Job 13: paging through all staff and through a department's.</summary>
+        /// <summary>Paging through all staff and through a department's.</summary>
         [Fact]
         public void Paging()
         {
@@ -211,7 +211,7 @@ namespace Security.Tests
             Assert.Equal(2, page.Tables[0].Rows.Count);
         }
 
-        /// <summary>Job 14: the department of a staff member.</summary>
+        /// <summary>The department of a staff member.</summary>
         [Fact]
         public void GetOurDept()
         {
@@ -220,7 +220,7 @@ namespace Security.Tests
             Assert.Equal("Ours", staff.GetOurDept().Rows[0]["DeptName"]);
         }
 
-        /// <summary>Job 15: finding and listing staff.</summary>
+        /// <summary>Finding and listing staff.</summary>
         [Fact]
         public void FindAndList()
         {
@@ -268,7 +268,7 @@ namespace Security.Tests
             Assert.DoesNotContain(out1.EmployeeNo, Ids(s.ListCSAndSalesOut()));
         }
 
-        /// <summary>Job 16: the delivery men.</summary>
+        /// <summary>The delivery men.</summary>
         [Fact]
         public void DeliverMen()
         {
@@ -281,7 +281,7 @@ namespace Security.Tests
             Assert.Equal("Delivery", row["DeptName"]);
         }
 
-        /// <summary>Job 17: locking staff also frees their team members.</summary>
+        /// <summary>Locking staff also frees their team members.</summary>
         [Fact]
         public void LockAndMultiLock()
         {
@@ -302,7 +302,7 @@ namespace Security.Tests
             Assert.False(Read(aMember.EmployeeNo).Locked);
         }
 
-        /// <summary>Job 18: the warehouses of a staff member.</summary>
+        /// <summary>The warehouses of a staff member.</summary>
         [Fact]
         public void Warehouses()
         {
@@ -322,7 +322,7 @@ namespace Security.Tests
             Assert.Empty(staff.GetHouseRel());
         }
 
-        /// <summary>Job 19: a staff member's own privileges.</summary>
+        /// <summary>A staff member's own privileges.</summary>
         [Fact]
         public void OwnPrivileges()
         {
@@ -333,7 +333,7 @@ namespace Security.Tests
             Assert.Empty(staff.GetOwnPriv());
         }
 
-        /// <summary>Job 20: one privilege for many staff, and copying one person's privileges.</summary>
+        /// <summary>One privilege for many staff, and copying one person's privileges.</summary>
         [Fact]
         public void MultiPrivileges()
         {
@@ -360,7 +360,7 @@ namespace Security.Tests
             Assert.Equal(new[] { "Q1", "Q2" }, b.GetOwnPriv().OrderBy(p => p).ToArray());
         }
 
-        /// <summary>Job 21: team leaders and their groups.</summary>
+        /// <summary>Team leaders and their groups.</summary>
         [Fact]
         public void TeamLeaders()
         {
@@ -375,7 +375,7 @@ namespace Security.Tests
             Assert.Empty(Ids(new Staff().ListByHigherNo(leader.EmployeeNo)));
         }
 
-        /// <summary>Job 22: the suppliers a staff member manages.</summary>
+        /// <summary>The suppliers a staff member manages.</summary>
         [Fact]
         public void ManageSuppliers()
         {
@@ -389,7 +389,7 @@ namespace Security.Tests
             Assert.Equal(new[] { 5 }, new Staff { EmployeeNo = staff.EmployeeNo }.GetManageSuppliers().ToArray());
         }
 
-        /// <summary>Job 23: resetting passwords in bulk.</summary>
+        /// <summary>Resetting passwords in bulk.</summary>
         [Fact]
         public void MultiUpdatePassword()
         {
